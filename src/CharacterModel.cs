@@ -1,8 +1,5 @@
 using UnityEngine;
 
-public enum CameraEffect {ZOOM_IF_FIRE, ZOOM_FOR_PREY}
-public enum GamePlay {PRAY_BOOST, PRAY_FIRE_IF_OTHERS}
-
 /// <summary>
 /// Static tuning shared by every script, so a change at runtime affects all readers at once.
 /// </summary>
