@@ -11,7 +11,7 @@ using Sfs2X.Entities.Variables;
 using Sfs2X.Requests;
 
 namespace Sfs2X.Logging {
-	public enum LogLevel { DEBUG, INFO, WARN, ERROR }
+	public enum LogLevel { INFO }
 }
 
 namespace Sfs2X.Core {
@@ -32,12 +32,10 @@ namespace Sfs2X.Core {
 namespace Sfs2X.Entities {
 	public class User {
 		public int Id;
-		public string Name;
 		internal SmartFox client;
 	}
 
 	public class Room {
-		public string Name;
 		public List<User> UserList = new List<User>();
 		internal Dictionary<string, RoomVariable> variables = new Dictionary<string, RoomVariable>();
 		public RoomVariable GetVariable(string name) => variables.GetValueOrDefault(name);
@@ -85,9 +83,9 @@ namespace Sfs2X.Entities.Variables {
 namespace Sfs2X.Requests {
 	public interface IRequest {}
 
+	/// <summary>The server numbers its users; names are not kept.</summary>
 	public class LoginRequest : IRequest {
-		internal string userName;
-		public LoginRequest(string userName) { this.userName = userName; }
+		public LoginRequest(string userName) {}
 	}
 
 	public class JoinRoomRequest : IRequest {
@@ -117,7 +115,6 @@ namespace Sfs2X {
 
 		public User MySelf { get; private set; }
 		public Room LastJoinedRoom { get; private set; }
-		public bool IsConnected { get; private set; }
 
 		/// <summary>Empties the in-process server: no rooms, user numbers from 1.</summary>
 		public static void resetServer() { rooms.Clear(); lastUserId = 0; }
@@ -126,7 +123,6 @@ namespace Sfs2X {
 
 		public void Connect(string host, int port)
 		{
-			IsConnected = true;
 			queue(SFSEvent.CONNECTION, "success", true);
 		}
 
@@ -146,12 +142,11 @@ namespace Sfs2X {
 			switch (request)
 			{
 				case LoginRequest r:
-					int id = ++lastUserId;
-					MySelf = new User { Id = id, Name = r.userName == "" ? "Guest#" + id : r.userName, client = this };
+					MySelf = new User { Id = ++lastUserId, client = this };
 					queue(SFSEvent.LOGIN, "user", MySelf);
 					break;
 				case JoinRoomRequest r:
-					if (!rooms.TryGetValue(r.roomName, out Room room)) rooms[r.roomName] = room = new Room { Name = r.roomName };
+					if (!rooms.TryGetValue(r.roomName, out Room room)) rooms[r.roomName] = room = new Room();
 					room.UserList.Add(MySelf);
 					LastJoinedRoom = room;
 					queue(SFSEvent.ROOM_JOIN, "room", room);
@@ -171,7 +166,6 @@ namespace Sfs2X {
 		/// <summary>Leaves the room; its other users get USER_EXIT_ROOM.</summary>
 		public void Disconnect()
 		{
-			IsConnected = false;
 			if (LastJoinedRoom == null) return;
 			LastJoinedRoom.UserList.Remove(MySelf);
 			foreach (User u in LastJoinedRoom.UserList) u.client.queue(SFSEvent.USER_EXIT_ROOM, "user", MySelf, "room", LastJoinedRoom);
