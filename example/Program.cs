@@ -1,7 +1,5 @@
 // The start: does Unity's part for the game's scripts. It builds the Start and Main scenes as their
-// scene files would, with blank placeholder art and sounds, and runs frames of 1/30 s from standard
-// input, one line a step: <frames> [up] [down] [left] [right] [jump] [fire] [mouse X Y].
-// Arguments: the first scene ("Start" by default, or "Main"), and "grenades".
+// scene files would, with blank placeholder art and sounds, and runs frames from standard input.
 using System;
 using System.Linq;
 using UnityEngine;

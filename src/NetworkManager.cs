@@ -180,9 +180,7 @@ public class NetworkManager : MonoBehaviour {
 		sfs.Send(new SetRoomVariablesRequest(vars));
 	}
 	
-	/// <summary>
-	/// Asks for the flag; capture() runs when the room's update comes back to every client.
-	/// </summary>
+	// Asks for the flag; capture() runs when the room's update comes back to every client.
 	internal void sendFlagCapture()
 	{
 		if (flagOwner(sfs.LastJoinedRoom) == "") setFlag(myId, flag.transform.position);

@@ -83,7 +83,6 @@ namespace Sfs2X.Entities.Variables {
 namespace Sfs2X.Requests {
 	public interface IRequest {}
 
-	/// <summary>The server numbers its users; names are not kept.</summary>
 	public class LoginRequest : IRequest {
 		public LoginRequest(string userName) {}
 	}

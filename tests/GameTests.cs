@@ -2,7 +2,9 @@ using System.Collections.Generic;
 using System.Linq;
 using Sfs2X;
 using Sfs2X.Core;
+using Sfs2X.Entities;
 using Sfs2X.Entities.Data;
+using Sfs2X.Entities.Variables;
 using Sfs2X.Requests;
 using UnityEngine;
 using Xunit;
@@ -33,6 +35,7 @@ public class GameTests
 	static T find<T>() where T : Component => (T)UnityEngine.Object.FindSceneObjectsOfType(typeof(T)).FirstOrDefault();
 	static CharacterMotor player => find<CharacterMotor>();
 	static float distance() => (Camera.main.transform.position - player.transform.position - Camera.main.GetComponent<CameraManager>().cameraOffset).magnitude;
+	static string owner(Room room) => room.GetVariable("flagOwner").GetStringValue();
 	static Transform last(string name) => Engine.objects.Last(g => g.name == name).transform;
 
 	/// <summary>A second client of the stand-in API, playing the other player.</summary>
@@ -92,7 +95,7 @@ public class GameTests
 	public void jumpDoublesSpeedOnceWithinRejumpTime()
 	{
 		Other other = new Other();
-		string seen = run("Main", "20 up", "1 up jump", "6 up");
+		run("Main", "20 up", "1 up jump", "6 up");
 		Assert.InRange(player.GetComponent<CharacterController>().velocity.magnitude, 6, 8.1f);
 		run(null, "1 up jump", "20 up");
 		Assert.InRange(player.GetComponent<CharacterController>().velocity.magnitude, 3.9f, 4.1f);
@@ -246,5 +249,98 @@ public class GameTests
 		Assert.False(find<Light>().enabled);
 		find<DirectionalLightController>().enabled = false;
 		Assert.True(find<Light>().enabled);
+	}
+
+	[Fact]
+	public void remotePlayerJoinsFollowsShootsAndLeaves()
+	{
+		Other other = new Other();
+		run("Main", "5");
+		other.send(EventType.JOIN, 5, 5);
+		run(null, "1");
+		RemoteCharacterMotor remote = find<RemoteCharacterMotor>();
+		Assert.Equal((LayerMask.NameToLayer("Remote"), "Remote", 1f), (remote.gameObject.layer, remote.tag, remote.getColor().r));
+		Assert.Single(other.all(EventType.POSITION));
+		other.send(EventType.COORDINATE, 8, 5);
+		other.send(EventType.SHOOT);
+		other.send(EventType.GRENADE);
+		string seen = run(null, "30");
+		Assert.Equal(8, remote.transform.position.x, 1);
+		Assert.Contains("made Shot(Clone)", seen);
+		Assert.Contains("made GrenadeExplosion(Clone)", seen);
+		other.sfs.Disconnect();
+		run(null, "1");
+		Assert.False(remote);
+	}
+
+	[Fact]
+	public void localShotKillsARemoteAndScores200()
+	{
+		Other other = new Other();
+		run("Main", "5");
+		other.send(EventType.JOIN, -5, 0);
+		Assert.Contains("Score: 200", run(null, "1 fire", "1"));
+		Assert.False(find<RemoteCharacterMotor>().isAlive);
+		Assert.Equal(other.id, other.all(EventType.HIT_OPPONENT).Single().GetUtfString("target"));
+	}
+
+	[Fact]
+	public void flagHolderHitByARemoteDropsItForAllAndRespawns()
+	{
+		Other other = new Other();
+		run("Main", "5");
+		other.send(EventType.JOIN, -25, 25);
+		string seen = run(null, "200 down right");
+		NetworkManager nm = find<NetworkManager>();
+		Assert.Contains("You have the flag", seen);
+		Assert.Contains("made Ghost(Clone)", seen);
+		Assert.Equal(nm.myId, owner(other.sfs.LastJoinedRoom));
+		other.send(EventType.HIT_OPPONENT, target: nm.myId);
+		seen = run(null, "2");
+		Assert.False(player.isAlive);
+		Assert.Contains("made Flare(Clone)", seen);
+		Assert.Equal("", owner(other.sfs.LastJoinedRoom));
+		player.transform.position = find<FlagManager>().transform.position;
+		run(null, "30");
+		Assert.False(FlagManager.isCaptured);
+		run(null, "60");
+		Assert.True(player.isAlive);
+		Assert.InRange(Mathf.Abs(player.transform.position.x), 16, 24);
+		Assert.Single(other.all(EventType.RESPAWN));
+		player.transform.position = find<FlagManager>().transform.position;
+		run(null, "2");
+		Assert.True(FlagManager.isCaptured);
+	}
+
+	[Fact]
+	public void joinerGetsTheHolderWhoDropsTheFlagOnLeaving()
+	{
+		Other other = new Other();
+		Room room = other.sfs.LastJoinedRoom;
+		other.sfs.Send(new SetRoomVariablesRequest(new List<RoomVariable> { new SFSRoomVariable("flagOwner", other.id) }));
+		run("Main", "5");
+		other.send(EventType.POSITION, 5, 5);
+		run(null, "50");
+		Assert.Equal(find<RemoteCharacterMotor>().transform, find<FlagManager>().owner);
+		Assert.Equal(0f, player.radar.renderer.material.color.g);
+		other.sfs.Disconnect();
+		run(null, "1");
+		Assert.False(FlagManager.isCaptured);
+		Assert.Equal("", owner(room));
+	}
+
+	[Fact]
+	public void preyFiresOnlyJustAfterARemoteShot()
+	{
+		CharacterModel.gamePlay = GamePlay.PRAY_FIRE_IF_OTHERS;
+		Other other = new Other();
+		run("Main", "5");
+		other.send(EventType.JOIN, 25, -25);
+		player.transform.position = find<FlagManager>().transform.position;
+		run(null, "3");
+		Assert.DoesNotContain("sound shot", run(null, "1 fire", "1"));
+		other.send(EventType.SHOOT);
+		Assert.Contains("sound shot", run(null, "1 fire", "1"));
+		Assert.DoesNotContain("sound shot", run(null, "30", "1 fire", "1"));
 	}
 }
