@@ -709,10 +709,11 @@ public class CharacterMotor : MonoBehaviour {
 		Camera.main.SendMessage("flagChanged",hasFlag);
 		
 		
+		// Without the flag every mode may fire again; PRAY_FIRE_IF_OTHERS may have left canFire off.
+		canFire = true;
 		if (CharacterModel.gamePlay == GamePlay.PRAY_BOOST)
 		{
 			currentSpeed = forwardSpeed;
-			canFire = true;
 		}
 		
 		GM.loseFlag();

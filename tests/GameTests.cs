@@ -342,5 +342,7 @@ public class GameTests
 		other.send(EventType.SHOOT);
 		Assert.Contains("sound shot", run(null, "1 fire", "1"));
 		Assert.DoesNotContain("sound shot", run(null, "30", "1 fire", "1"));
+		player.die();
+		Assert.Contains("sound shot", run(null, "100", "1 fire", "1"));
 	}
 }
