@@ -168,14 +168,20 @@ public static class Scenes
 		return report();
 	}
 
+	/// <summary>The camera's distance from the point it follows, the player plus its offset.</summary>
+	public static float cameraDistance()
+	{
+		CameraManager c = Camera.main.GetComponent<CameraManager>();
+		return (c.transform.position - c.target.position - c.cameraOffset).magnitude;
+	}
+
 	/// <summary>One line of state, then what happened since the last report.</summary>
 	public static string report()
 	{
 		CharacterMotor m = (CharacterMotor)UnityEngine.Object.FindSceneObjectsOfType(typeof(CharacterMotor))[0];
 		Transform p = m.transform;
-		CameraManager c = Camera.main.GetComponent<CameraManager>();
 		string radar = !m.radar ? "" : m.radar.renderer.enabled ? $" radar={m.radar.eulerAngles.y:F0}/{m.radar.renderer.material.color.a:F2}" : " radar=off";
-		string state = $"t={Time.time:F2} pos={p.position} yaw={p.eulerAngles.y:F0} {(m.isAlive ? "alive" : "dead")} cam={(c.transform.position - p.position - c.cameraOffset).magnitude:F1}{radar} hud=[{string.Join(" | ", GUI.drawn)}]";
+		string state = $"t={Time.time:F2} pos={p.position} yaw={p.eulerAngles.y:F0} {(m.isAlive ? "alive" : "dead")} cam={cameraDistance():F1}{radar} hud=[{string.Join(" | ", GUI.drawn)}]";
 		string events = string.Concat(Engine.log.GroupBy(e => e).Select(g => "\n  " + g.Key + (g.Count() > 1 ? " x" + g.Count() : "")));
 		Engine.log.Clear();
 		return state + events;

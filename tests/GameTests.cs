@@ -34,7 +34,6 @@ public class GameTests
 
 	static T find<T>() where T : Component => (T)UnityEngine.Object.FindSceneObjectsOfType(typeof(T)).FirstOrDefault();
 	static CharacterMotor player => find<CharacterMotor>();
-	static float distance() => (Camera.main.transform.position - player.transform.position - Camera.main.GetComponent<CameraManager>().cameraOffset).magnitude;
 	static string owner(Room room) => room.GetVariable("flagOwner").GetStringValue();
 	static Transform last(string name) => Engine.objects.Last(g => g.name == name).transform;
 
@@ -179,13 +178,13 @@ public class GameTests
 		Camera.main.SendMessage("flagChanged", true);
 		for (int i = 0; i < 6; i++) Camera.main.SendMessage("shoot");
 		run(null, "28");
-		Assert.InRange(distance(), 12.4f, 12.8f);
+		Assert.InRange(Scenes.cameraDistance(), 12.4f, 12.8f);
 		run(null, "90");
-		Assert.Equal(20f, distance(), 1);
+		Assert.Equal(20f, Scenes.cameraDistance(), 1);
 		CharacterModel.cameraEffect = CameraEffect.ZOOM_FOR_PREY;
 		Camera.main.SendMessage("flagChanged", true);
 		run(null, "60");
-		Assert.Equal(12.5f, distance(), 1);
+		Assert.Equal(12.5f, Scenes.cameraDistance(), 1);
 	}
 
 	[Fact]
