@@ -267,9 +267,9 @@ public class CharacterMotor : MonoBehaviour {
 		
 		Vector3 newPos = new Vector3(transform.position.x + x, transform.position.y+1, transform.position.z + z);
 		
-		Object.Instantiate(GrenadeExplosion, newPos, Quaternion.identity);
+		GameObject splash = Object.Instantiate(GrenadeExplosion, newPos, Quaternion.identity) as GameObject;
 		
-		GrenadeExplosion.renderer.material.color = color;
+		splash.renderer.material.color = color;
 		
 		if (NM) NM.sendGrenade(newPos);
 	}
