@@ -48,7 +48,7 @@ public class CharacterMotor : MonoBehaviour {
 	bool mouseOverPlayer;
 	
 	float jumpStartTime;
-	float shotPower = 1;
+	float shotPower = shotMaxPower;
 	float grenadeStartTime;
 	float maxGrenadeTime = 0.5f;
 	float maxGrenadeDist = 14;
@@ -297,7 +297,7 @@ public class CharacterMotor : MonoBehaviour {
 		RaycastHit hit;
 		
 		float holdTime = Time.time - shootTimer;
-		holdTime = (holdTime > 2f) ? 2f : holdTime;
+		holdTime = (holdTime > shootMaxTime) ? shootMaxTime : holdTime;
 		// This equals shootRage*(0.3 + 1.7*shotPower): full power reaches 2*shootRage. Each shot
 		// multiplies power by 0.7, so an immediate second shot reaches about 1.49*shootRage.
 		float dist = shootRage + (shotPower*shootRage)*1.7f - 0.7f*shootRage;
@@ -516,11 +516,11 @@ public class CharacterMotor : MonoBehaviour {
 	
 	void updateShotPower(float timePassed)
 	{
-		if (shotPower < 1) {
+		if (shotPower < shotMaxPower) {
 			// Regains 0.4 per second, capped at 1, so 0.3 back to 1 takes 1.75 s.
 			shotPower += 0.4f*timePassed;
-			if (shotPower > 1)
-				shotPower = 1f;
+			if (shotPower > shotMaxPower)
+				shotPower = shotMaxPower;
 		}
 	}
 	
