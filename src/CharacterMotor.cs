@@ -365,11 +365,11 @@ public class CharacterMotor : MonoBehaviour {
 		RaycastHit hit;
 		if (Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition),out hit))
 		{
-			Vector3 mousePos = this.transform.position;
+			Vector3 myPos = this.transform.position;
 			
 			// The facing vector is built in the camera's x/y plane and then rotated into the world
 			// by the camera below.
-			direction = new Vector3(mousePos.x - hit.point.x, this.transform.position.z - hit.point.z,0);
+			direction = new Vector3(myPos.x - hit.point.x, this.transform.position.z - hit.point.z,0);
 		}
 		
 		//character direction is independent of the camera direction, thus "Camera.main"
@@ -489,15 +489,15 @@ public class CharacterMotor : MonoBehaviour {
 		lastGhostPosition = transform.position;
 		lastGhostTime = Time.time;
 		
-		Transform goast = (Instantiate(ghostPrefab, transform.position, transform.rotation) as Transform);
-		goast.SendMessage("setColor",getColor());
-		goast.SendMessage("setTexture",square.renderer.material.mainTexture);
-		goast.SendMessage("setOwner", gameObject);
+		Transform ghost = Instantiate(ghostPrefab, transform.position, transform.rotation) as Transform;
+		ghost.SendMessage("setColor",getColor());
+		ghost.SendMessage("setTexture",square.renderer.material.mainTexture);
+		ghost.SendMessage("setOwner", gameObject);
 		
 		// Lifetime scales with speed. At boost speed 5: 5/(4*2*1.25)*4 = 2 s. At jump speed 8 it
 		// is 3.2 s; full ghostDuration needs speed 10.
 		float lifetime = currentSpeed / (forwardSpeed*2*CharacterModel.preyBoostRatio) * CharacterModel.ghostDuration;
-		goast.SendMessage("setTimer",lifetime);
+		ghost.SendMessage("setTimer",lifetime);
 	}
 	
 	
