@@ -39,7 +39,6 @@ public class CameraManager : MonoBehaviour {
 			yAngle = Mathf.Lerp(yAngle, verticalAngle, 5*Time.deltaTime);
 			
 			Quaternion rotation = Quaternion.Euler(yAngle, horizontalAngle, 0);
-			Vector3 oldOffset = cameraOffset;
 			// This is 4 units along the target's yaw minus 90 degrees. It is eased into
 			// cameraOffset rather than assigned, so the view drifts ahead of the target instead of
 			// snapping.

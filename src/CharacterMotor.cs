@@ -358,9 +358,7 @@ public class CharacterMotor : MonoBehaviour {
 	
 	void updateFacingDirection()
 	{
-		Vector3 direction = Vector3.forward;
-		
-		direction = new Vector3(Input.GetAxis("Vertical"), Input.GetAxis("Horizontal"),0);
+		Vector3 direction = new Vector3(Input.GetAxis("Vertical"), Input.GetAxis("Horizontal"),0);
 		
 		RaycastHit hit;
 		if (Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition),out hit))

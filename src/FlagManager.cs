@@ -73,8 +73,6 @@ public class FlagManager : MonoBehaviour {
 		flag.renderer.enabled = true;
 		isCaptured=false;
 		
-		Vector3 newPos = transform.position;
-		
 		Vector2 offset = Random.insideUnitCircle.normalized*1.5f;
 		
 		// Drops the flag 2.5 units away in a random horizontal direction: unit vector plus 1.5
